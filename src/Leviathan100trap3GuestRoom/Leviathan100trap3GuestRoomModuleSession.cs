@@ -1,0 +1,5 @@
+namespace Celeste.Mod.Leviathan100trap3GuestRoom;
+
+public class Leviathan100trap3GuestRoomModuleSession : EverestModuleSession
+{
+}
