@@ -4,7 +4,6 @@ using System.Linq;
 using Celeste.Mod.Entities;
 using Microsoft.Xna.Framework;
 using Monocle;
-using MonoMod.Utils;
 using Celeste.Mod.MaxHelpingHand.Entities;
 
 namespace Celeste.Mod.Leviathan100trap3GuestRoom;

@@ -1,0 +1,15 @@
+// Stand-in for Everest's attribute that names the map entities a class is loaded for.
+using System;
+
+namespace Celeste.Mod.Entities;
+
+[AttributeUsage(AttributeTargets.Class)]
+public class CustomEntityAttribute : Attribute
+{
+    public string[] IDs;
+
+    public CustomEntityAttribute(params string[] ids)
+    {
+        IDs = ids;
+    }
+}
