@@ -76,6 +76,24 @@ public class TrollRoomTests
         Run(Room(true, AllSpikes.Where(id => id != 9).ToArray()), 8);
     }
 
+    [Fact]
+    public void TheCutsceneMovesTheMiddleWallTheGroundAndTheRightWall()
+    {
+        var level = Room(false, AllSpikes);
+        Run(level, 3.5f);
+        var flightStop = Spike(level, 21).X;
+        Run(level, 4.5f);
+
+        Assert.Equal(176, Spike(level, 31).Y);
+        for (var id = 32; id <= 37; id++)
+        {
+            Assert.Equal(new Vector2(4 * id, 276), Spike(level, id).Position);
+        }
+        Assert.Equal(268, Find(level, typeof(UpsideDownJumpThru), 10).Y);
+        Assert.Equal(328, Spike(level, 11).X);
+        Assert.Equal(flightStop - 300, Spike(level, 21).X);
+    }
+
     [Theory]
     [InlineData(true, 120f)]
     [InlineData(false, 176f)]

@@ -196,7 +196,7 @@ public class TrollRoom : Trigger
             var endpositionY = -16;
             var goalPos = new Vector2(curr.X, endpositionY);
             var startPos = curr;
-            var spikeShrinkToTop = Tween.Create(Tween.TweenMode.Oneshot, Ease.BackOut, 1.2f);
+            var spikeShrinkToTop = Tween.Create(Tween.TweenMode.Oneshot, Ease.BackOut, 1.2f, true);
             spikeShrinkToTop.OnStart = t =>
             {
                 spikeShrinkToTop.Start();
@@ -210,7 +210,7 @@ public class TrollRoom : Trigger
             };
             firstSpike.Add(spikeShrinkToTop);
             yield return 3.3f;
-            var moveToRight = Tween.Create(Tween.TweenMode.Oneshot, Ease.BackInOut, 1f);
+            var moveToRight = Tween.Create(Tween.TweenMode.Oneshot, Ease.BackInOut, 1f, true);
             moveToRight.OnUpdate = t =>
             {
                 var eased = t.Eased;
@@ -255,7 +255,7 @@ public class TrollRoom : Trigger
         var start = firstSpike.Position;
         var goal = new Vector2(start.X - 8, 128 + 40 + 8);
 
-        var tweenaroundtrap2 = Tween.Create(Tween.TweenMode.Oneshot, Ease.CubeIn, 1.4f);
+        var tweenaroundtrap2 = Tween.Create(Tween.TweenMode.Oneshot, Ease.CubeIn, 1.4f, true);
         tweenaroundtrap2.OnUpdate = t =>
         {
             var eased = t.Eased;
@@ -274,7 +274,7 @@ public class TrollRoom : Trigger
                 flyAtPlayerSpkesPositions.Add(new(e.X, e.Y));
             }
         }
-        var tweenaroundtrap4 = Tween.Create(Tween.TweenMode.Oneshot, Ease.CubeOut, 1f);
+        var tweenaroundtrap4 = Tween.Create(Tween.TweenMode.Oneshot, Ease.CubeOut, 1f, true);
         tweenaroundtrap4.OnUpdate = t =>
         {
             var eased = t.Eased;
@@ -297,7 +297,7 @@ public class TrollRoom : Trigger
             var glsx = lastSpike.X + 16;
 
 
-            var tweenaroundtrap3 = Tween.Create(Tween.TweenMode.Oneshot, Ease.BackOut, 1.3f);
+            var tweenaroundtrap3 = Tween.Create(Tween.TweenMode.Oneshot, Ease.BackOut, 1.3f, true);
             tweenaroundtrap3.OnUpdate = t =>
             {
                 var eased = t.Eased;
