@@ -45,9 +45,7 @@ public class TrollRoom : Trigger
         spikes.Position = pos;
 
         yield return .3f;
-        var e = spikes.Position;
-        var s = player.Center;
-        Vector2 dir = s - e;
+        Vector2 dir = player.Center - spikes.Position;
         while (spikes?.SceneAs<Level>().IsInBounds(spikes.Position, 16f) == true)
         {
             spikes.Position += dir * Engine.DeltaTime;
@@ -72,7 +70,7 @@ public class TrollRoom : Trigger
 
         bool postLevel2Bug = level.Session.StartedFromBeginning;
 
-        var bottomWallExtraMover = level.Tracker.Entities[typeof(Spikes)].Find(x => ((Spikes)x).SourceData.Int("MAPPERWASHERE_ID", -1) == 9) as Spikes;
+        var bottomWallExtraMover = level.Tracker.Entities[typeof(Spikes)].Find(x => x.SourceData.Int("MAPPERWASHERE_ID", -1) == 9) as Spikes;
         if (bottomWallExtraMover is Spikes spikes && postLevel2Bug)
         {
             spikes.Collidable = false;
@@ -121,10 +119,10 @@ public class TrollRoom : Trigger
 
 
         #region ground
-        var groundSpikesAll = level.Tracker.Entities[typeof(Spikes)].FindAll(e => e is Spikes && (((Spikes)e).SourceData.Int("MAPPERWASHERE_ID", -1) == 86 || ((Spikes)e).SourceData.Int("MAPPERWASHERE_ID", -1) >= 31 && ((Spikes)e).SourceData.Int("MAPPERWASHERE_ID", -1) <= 37)).ConvertAll(e => e as Spikes);
-        var firstSpike = level.Tracker.Entities[typeof(Spikes)].Find(x => ((Spikes)x).SourceData.Int("MAPPERWASHERE_ID", -1) == 31) as Spikes;
+        var groundSpikesAll = level.Tracker.Entities[typeof(Spikes)].FindAll(e => e is Spikes && (e.SourceData.Int("MAPPERWASHERE_ID", -1) == 86 || e.SourceData.Int("MAPPERWASHERE_ID", -1) >= 31 && e.SourceData.Int("MAPPERWASHERE_ID", -1) <= 37)).ConvertAll(e => e as Spikes);
+        var firstSpike = level.Tracker.Entities[typeof(Spikes)].Find(x => x.SourceData.Int("MAPPERWASHERE_ID", -1) == 31) as Spikes;
         //the standing around place
-        var itemWall = level.Tracker.Entities[typeof(Spikes)].Find(x => ((Spikes)x).SourceData.Int("MAPPERWASHERE_ID", -1) == 86) as Spikes;
+        var itemWall = level.Tracker.Entities[typeof(Spikes)].Find(x => x.SourceData.Int("MAPPERWASHERE_ID", -1) == 86) as Spikes;
         if (rightSpikeTop is not null)
         {
             rightSpikeTop.Position.Y = 96;
@@ -192,7 +190,6 @@ public class TrollRoom : Trigger
         if (firstSpike is not null)
         {
             var curr = firstSpike.Position;
-            var currY = firstSpike.Position.Y;
             var endpositionY = -16;
             var goalPos = new Vector2(curr.X, endpositionY);
             var startPos = curr;
@@ -227,8 +224,8 @@ public class TrollRoom : Trigger
         var startXs = rightSpikeTop.X;
         var startXj = rightSpikeBottom.X;
 
-        var jumpthruTop = sidewaysjumpthrusR.Find(e => e.SourceData.Int("MAPPERWASHERE_ID", -1) == 21) as SidewaysJumpThru;
-        var jumpthruBottom = sidewaysjumpthrusR.Find(e => e.SourceData.Int("MAPPERWASHERE_ID", -1) == 22) as SidewaysJumpThru;
+        var jumpthruTop = sidewaysjumpthrusR.Find(e => e.SourceData.Int("MAPPERWASHERE_ID", -1) == 21);
+        var jumpthruBottom = sidewaysjumpthrusR.Find(e => e.SourceData.Int("MAPPERWASHERE_ID", -1) == 22);
 
         var tweenp98 = Tween.Create(Tween.TweenMode.Oneshot, Ease.CubeOut, 3, true);
         tweenp98.OnUpdate = t =>
@@ -267,7 +264,7 @@ public class TrollRoom : Trigger
         var flyAtPlayerSpkesPositions = new List<Vector2>();
         foreach (var j in new List<int>() { 33, 32, 34, 35, 36, 37 })
         {
-            var e = groundSpikesAll.Find(x => (x as Spikes).SourceData.Int("MAPPERWASHERE_ID", -1) == j) as Spikes;
+            var e = groundSpikesAll.Find(x => x.SourceData.Int("MAPPERWASHERE_ID", -1) == j);
             if (e is not null)
             {
                 flyAtPlayerSpkes.Add(e);
