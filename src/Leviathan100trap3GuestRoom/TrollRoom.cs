@@ -66,7 +66,7 @@ public class TrollRoom : Trigger
     {
         #region bottom wall
         //centre : (24,8) unit size: 16
-        var bottomSpikes = level.Tracker.Entities[typeof(Spikes)].Select(x => x as Spikes).ToList();
+        var allSpikes = level.Tracker.Entities[typeof(Spikes)].Select(x => x as Spikes).ToList();
 
         bool postLevel2Bug = level.Session.StartedFromBeginning;
 
@@ -82,7 +82,7 @@ public class TrollRoom : Trigger
         #region left wall
         //centre : 40+8  = 48 
         // unit = 16
-        var leftSpikes = bottomSpikes.FindAll(s => s.SourceData.Int("MAPPERWASHERE_ID", -1) == 6);
+        var leftSpikes = allSpikes.FindAll(s => s.SourceData.Int("MAPPERWASHERE_ID", -1) == 6);
 
         var leftSpikesMover = leftSpikes.Find(s => s.SourceData.Int("MAPPERWASHERE_ID", -1) == 9);
 
@@ -106,8 +106,8 @@ public class TrollRoom : Trigger
 
         #region right wall
         var sidewaysjumpthrusR = level.Tracker.Entities[typeof(SidewaysJumpThru)].FindAll(e => e is SidewaysJumpThru).ConvertAll(e => e as SidewaysJumpThru);
-        var rightSpikeTop = bottomSpikes.Find(x => x.SourceData.Int("MAPPERWASHERE_ID", -1) == 21);
-        var rightSpikeBottom = bottomSpikes.Find(x => x.SourceData.Int("MAPPERWASHERE_ID", -1) == 22);
+        var rightSpikeTop = allSpikes.Find(x => x.SourceData.Int("MAPPERWASHERE_ID", -1) == 21);
+        var rightSpikeBottom = allSpikes.Find(x => x.SourceData.Int("MAPPERWASHERE_ID", -1) == 22);
 
 
         var spikesR = level.Tracker.Entities[typeof(Spikes)];
@@ -175,11 +175,11 @@ public class TrollRoom : Trigger
         // inverted jt thing
 
         //centre : (24,8) (36,8) (48,8)
-        var sidewaysjumpthrus = level.Tracker.Entities[typeof(UpsideDownJumpThru)].FindAll(e => e is UpsideDownJumpThru).ConvertAll(e => e as UpsideDownJumpThru);
-        var firstSpikee1 = bottomSpikes.Find(s => s.SourceData.Int("MAPPERWASHERE_ID", -1) == 1);
+        var upsideDownJumpThrus = level.Tracker.Entities[typeof(UpsideDownJumpThru)].FindAll(e => e is UpsideDownJumpThru).ConvertAll(e => e as UpsideDownJumpThru);
+        var firstSpikee1 = allSpikes.Find(s => s.SourceData.Int("MAPPERWASHERE_ID", -1) == 1);
         firstSpikee1.Collidable = false; //Spikes.Up pointing thang.
 
-        var jt = sidewaysjumpthrus.Find(x => x.SourceData.Int("MAPPERWASHERE_ID", -1) == 10); //jump thru bottom
+        var jt = upsideDownJumpThrus.Find(x => x.SourceData.Int("MAPPERWASHERE_ID", -1) == 10); //jump thru bottom
         var lastSpike = Nspikect == 0 ? null : rs[0];
 
         #region opening overall cutscene 
@@ -227,8 +227,8 @@ public class TrollRoom : Trigger
         var jumpthruTop = sidewaysjumpthrusR.Find(e => e.SourceData.Int("MAPPERWASHERE_ID", -1) == 21);
         var jumpthruBottom = sidewaysjumpthrusR.Find(e => e.SourceData.Int("MAPPERWASHERE_ID", -1) == 22);
 
-        var tweenp98 = Tween.Create(Tween.TweenMode.Oneshot, Ease.CubeOut, 3, true);
-        tweenp98.OnUpdate = t =>
+        var rightWallMove = Tween.Create(Tween.TweenMode.Oneshot, Ease.CubeOut, 3, true);
+        rightWallMove.OnUpdate = t =>
         {
             var eased = t.Eased;
             rightSpikeTop.Position.X = Calc.LerpClamp(startXs, startXs - 300, eased);
@@ -244,7 +244,7 @@ public class TrollRoom : Trigger
                 jumpthruBottom.Position.Y = Calc.LerpClamp(136, 144, leased);
             }
         };
-        rightSpikeTop.Add(tweenp98);
+        rightSpikeTop.Add(rightWallMove);
         #endregion
 
         #region ground
